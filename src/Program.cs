@@ -22,7 +22,7 @@ namespace HKScheduler
                 Console.WriteLine("Create task scheduler");
                 Console.WriteLine("delay=" + delay);
                 Console.WriteLine(path);
-                CreateTaskScheduler("HkeyTrayLaunch", path, delay);
+                Environment.ExitCode = CreateTaskScheduler("HkeyTrayLaunch", path, delay) ? 0 : 1;
             }
         }
 
