@@ -54,8 +54,7 @@ namespace HKScheduler
             TaskSchedulerClass ts = new TaskSchedulerClass();
             ts.Connect(null, null, null, null);
             ITaskFolder folder = ts.GetFolder(@"\");
-            IRegisteredTaskCollection tasks = folder.GetTasks((int)_TASK_ENUM_FLAGS.TASK_ENUM_HIDDEN);
-            return tasks;
+            return folder.GetTasks((int)_TASK_ENUM_FLAGS.TASK_ENUM_HIDDEN);
         }
 
         private static void DeleteTask(string taskName)
@@ -117,7 +116,7 @@ namespace HKScheduler
                 IExecAction ia = (IExecAction)td.Actions.Create(_TASK_ACTION_TYPE.TASK_ACTION_EXEC);
                 ia.Path = path;
 
-                IRegisteredTask rt = folder.RegisterTaskDefinition
+                folder.RegisterTaskDefinition
                     (
                         taskName,
                         td,

@@ -50,10 +50,9 @@ namespace TaskScheduler
             File.Delete(Path.Combine(Dir, name));
         }
 
-        public IRegisteredTask RegisterTaskDefinition(string path, ITaskDefinition definition, int flags, object userId, object password, _TASK_LOGON_TYPE logonType, object sddl)
+        public void RegisterTaskDefinition(string path, ITaskDefinition definition, int flags, object userId, object password, _TASK_LOGON_TYPE logonType, object sddl)
         {
             File.WriteAllText(Path.Combine(Dir, path), definition + "LogonType=" + logonType + "\n");
-            return new IRegisteredTask { Name = path };
         }
     }
 
